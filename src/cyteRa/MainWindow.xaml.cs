@@ -839,6 +839,7 @@ namespace cyteRa {
 			s.niconama = ((CheckBox)FindName("cbx_niconama")).IsChecked == true;
 			s.twitcas = ((CheckBox)FindName("cbx_twitcas")).IsChecked == true;
 			s.youtube = ((CheckBox)FindName("cbx_youtube")).IsChecked == true;
+			s.twitter = ((CheckBox)FindName("cbx_twitter")).IsChecked == true;
 			s.showAutoNico = ((CheckBox)FindName("cbx_showAuto_nico")).IsChecked == true;
 			s.delayTimeCh = ((Slider)FindName("delayTimeCh")).Value;
 			s.delayTimeCo = ((Slider)FindName("delayTimeCo")).Value;
@@ -905,6 +906,7 @@ namespace cyteRa {
 				((CheckBox)FindName("cbx_niconama")).IsChecked = s.niconama;
 				((CheckBox)FindName("cbx_twitcas")).IsChecked = s.twitcas;
 				((CheckBox)FindName("cbx_youtube")).IsChecked = s.youtube;
+				((CheckBox)FindName("cbx_twitter")).IsChecked = s.twitter;
 				((CheckBox)FindName("cbx_showAuto_nico")).IsChecked = s.showAutoNico;
 				((Slider)FindName("delayTimeCh")).Value = s.delayTimeCh;
 				((Slider)FindName("delayTimeCo")).Value = s.delayTimeCo;
