@@ -814,6 +814,8 @@ namespace cyteRa {
 		private void Button_Click_1(object sender, RoutedEventArgs e) {
 			Hide();
 			loadSetting();
+			DataGrid dg = (DataGrid)FindName("otherProcessGrid");
+			dg.ItemsSource = this.opiList;
 		}
 
 		/// <summary>
