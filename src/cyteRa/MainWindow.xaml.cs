@@ -1042,6 +1042,7 @@ namespace cyteRa {
 				si.thumbnail = System.Windows.Forms.Application.StartupPath + "\\img\\test.jpg";
 				si.communityName = "コミュニティ名がここに表示されます";
 				si.liveAddress = "test";
+				si.test = true;
 				si.delayTime = ((Slider)FindName("delayTimeCh")).Value;
 
 				this.Dispatcher.Invoke(
@@ -1052,12 +1053,6 @@ namespace cyteRa {
 						}
 					}))
 				);
-
-				if(0 != si.delayTime) {
-					t = new System.Timers.Timer(si.delayTime * 1000);
-					t.Elapsed += new ElapsedEventHandler(processStart);
-					t.Enabled = true;
-				}
 
 				showAlert(si);
 			}
@@ -1070,6 +1065,7 @@ namespace cyteRa {
 				si.thumbnail = System.Windows.Forms.Application.StartupPath + "\\img\\test.jpg";
 				si.communityName = "";
 				si.liveAddress = "test";
+				si.test = true;
 
 				this.Dispatcher.Invoke(
 					new Action((() => {
@@ -1091,6 +1087,7 @@ namespace cyteRa {
 				si.thumbnail = System.Windows.Forms.Application.StartupPath + "\\img\\test.jpg";
 				si.communityName = "";
 				si.liveAddress = "test";
+				si.test = true;
 
 				this.Dispatcher.Invoke(
 					new Action((() => {
@@ -1112,6 +1109,7 @@ namespace cyteRa {
 				si.thumbnail = System.Windows.Forms.Application.StartupPath + "\\img\\test.jpg";
 				si.communityName = "";
 				si.liveAddress = "test";
+				si.test = true;
 
 				this.Dispatcher.Invoke(
 					new Action((() => {
