@@ -18,6 +18,7 @@ namespace LiveNicoAPIAlert.Tests
 
             void Add(string text)
             {
+                // Like a socket read: the array is larger than what was read, and only readBytes count.
                 var bytes = Encoding.UTF8.GetBytes(text + "..");
                 buffer.Add(bytes, bytes.Length - 2);
             }
