@@ -274,6 +274,7 @@ namespace cyteRa
         private void alert_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             player.controls.stop();
+            dispatcherTimer.Stop();
         }
 
         private void thumbnail_Loaded(object sender, RoutedEventArgs e)

@@ -85,7 +85,7 @@ namespace cyteRa {
 				NotifyIcon1.Visible = false;
 				NotifyIcon1.Dispose();
 				Close();
-                System.Windows.Forms.Application.Exit();
+                Environment.Exit(0);
 				return;
 			}
 			InitializeComponent();
@@ -232,6 +232,7 @@ namespace cyteRa {
 							break;
 					}
 				}
+				reader.Close();
 				Console.WriteLine("");
 				Console.WriteLine(title);
 				Console.WriteLine(desc);
@@ -303,6 +304,7 @@ namespace cyteRa {
 						break;
 				}
 			}
+			reader.Close();
 			if(String.IsNullOrEmpty(requestId)) {
 				this.nicoLiveAddress = null;
 				nicoLiveCheckTimer.Enabled = false;
@@ -320,9 +322,13 @@ namespace cyteRa {
 
 			Stream stream = res.GetResponseStream();
 			DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(ServiceResult));
-			ServiceResult sr = (ServiceResult)serializer.ReadObject(stream);
-			stream.Close();
-			res.Close();
+			ServiceResult sr;
+			try {
+				sr = (ServiceResult)serializer.ReadObject(stream);
+			} finally {
+				stream.Close();
+				res.Close();
+			}
 
 			Console.WriteLine(sr.islive);
 			// The alert fires only when the status changes from offline to live. twitcasAlerted
@@ -1329,8 +1335,8 @@ namespace cyteRa {
 						writer.WriteLine("ws = WScript.CreateObject('WScript.Shell');");
 						writer.WriteLine(@"ln = ws.SpecialFolders('Startup') + '\\' + '" + @aplTitle + ".lnk';");
 						writer.WriteLine(@"sc = ws.CreateShortcut(ln);");
-						// CurrentDirectory is the directory cscript runs in, and the target is
-						// built from it.
+						// CurrentDirectory is the directory cscript runs in, set below to the
+						// executable's folder, and the target is built from it.
 						writer.WriteLine(@"sc.TargetPath = ws.CurrentDirectory + '\\" + @exeFile + @"';");
 						writer.WriteLine(@"sc.Save();");
 					  }
@@ -1340,6 +1346,7 @@ namespace cyteRa {
 						startInfo.FileName = "cscript";
 						startInfo.Arguments = "//e:jscript \"" + jsFile + "\"";
 						startInfo.WindowStyle = ProcessWindowStyle.Hidden;
+						startInfo.WorkingDirectory = Directory.GetParent(System.Windows.Forms.Application.ExecutablePath).ToString();
 
 						System.Diagnostics.Process p = System.Diagnostics.Process.Start(startInfo);
 						// Waits up to 10 s for the script, then deletes it.
