@@ -13,23 +13,23 @@ namespace Client.Stream
         /// </summary>
         public void OnAdded(object sender, System.EventArgs e)
         {
-            var tmp = (StreamBuffer)sender;
+            var buffer = (StreamBuffer)sender;
 
-            var byteArray = tmp.Get(-1);
+            var byteArray = buffer.Get(-1);
 
             nullSplitter.Set(byteArray);
             foreach(byte[] item in nullSplitter)
             {
-                var retVal = new ReadEventArgs();
-                retVal.oneLine = UTF8Encoding.UTF8.GetString(item);
-                if(retVal.oneLine != null)
+                var args = new ReadEventArgs();
+                args.oneLine = UTF8Encoding.UTF8.GetString(item);
+                if(args.oneLine != null)
                 {
-                    LineRead(this,retVal);
+                    LineRead(this,args);
                 }
             }
             // This must follow the loop because forwardBytes only advances during enumeration;
             // called earlier it returns 0.
-            tmp.Delete(nullSplitter.getReadBytes());
+            buffer.Delete(nullSplitter.getReadBytes());
         }
 
         /// <summary>
@@ -63,8 +63,8 @@ namespace Client.Stream
                 if(byteArray[i] == 0)
                 {
                     // Length is i minus forwardBytes, so the terminator is not copied.
-                    var retVal = new byte[i-forwardBytes+1-1];
-                    Array.Copy(byteArray, forwardBytes, retVal, 0, i-forwardBytes+1-1);
+                    var retVal = new byte[i-forwardBytes];
+                    Array.Copy(byteArray, forwardBytes, retVal, 0, i-forwardBytes);
                     forwardBytes = i + 1;
                     yield return retVal;
                 }
