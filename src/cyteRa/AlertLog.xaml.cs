@@ -104,7 +104,6 @@ namespace CyteRa
             newSI.delayTime = si.delayTime;
 
             newSI.time = typeString + " " + time;
-            newSI.type = si.type;
             allInfoList.Insert(0, newSI);
 
             // The sources are reassigned on every call; assigning the same collection again leaves

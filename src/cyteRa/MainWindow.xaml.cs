@@ -390,8 +390,7 @@ namespace cyteRa {
 
 
 			bool live = false;
-			String htmlNoLines = html;
-			if(-1 < htmlNoLines.IndexOf(">ライブ配信中</span>")) {
+			if(-1 < html.IndexOf(">ライブ配信中</span>")) {
 				live = true;
 				// While live, polling slows to once every 5 minutes (300000 ms). It returns to 15
 				// s when the badge disappears.
